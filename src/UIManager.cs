@@ -44,7 +44,8 @@ public class UIManager : MonoBehaviour
 		SaveMenu = 2,
 		LoadMenu = 3,
 		Options = 4,
-		Controls = 5
+		Controls = 5,
+		None = 6
 	}
 
 	private MenuState menuState = MenuState.MainMenu;
@@ -1125,6 +1126,7 @@ public class UIManager : MonoBehaviour
 		ShowOnly( saveMenuAnimator );
 		menuState = MenuState.LoadMenu;
 		saveMenu.transform.Find( "title" ).GetComponent<Text>().text = MasterManager.Get().globalLocalization.GetLine( "loadTitle" );
+		ReadSaves();
 	}
 
 	public void Save()
@@ -1134,6 +1136,7 @@ public class UIManager : MonoBehaviour
 		menuState = MenuState.SaveMenu;
 
 		saveMenu.transform.Find( "title" ).GetComponent<Text>().text = MasterManager.Get().globalLocalization.GetLine( "saveTitle" );
+		ReadSaves();
 	}
 
 	// New Game

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+// Something the player picks up in a level; money is its price or value.
+public class CollectibleItem : MonoBehaviour {
+
+	public enum CollectibleType { Money, Item, Flower, Animal, Painting }
+
+	public CollectibleType type;
+	public string nameItem;
+	public int money;
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+// Sits on the masterManager object. A level's cut-scene sets the state fields while it runs.
+public class CutSceneManager : MonoBehaviour {
+
+	public bool playing;
+	public bool usingCutsceneCamera;
+	public bool escapable;
+
+	public static CutSceneManager Get() {
+		if (MasterManager.cutSceneManager) {
+			return MasterManager.cutSceneManager;
+		}
+		return FindObjectOfType(typeof(CutSceneManager)) as CutSceneManager;
+	}
+
+	public bool IsPlaying() {
+		return playing;
+	}
+
+	public bool IsUsingCutsceneCamera() {
+		return usingCutsceneCamera;
+	}
+
+	public bool IsAnythingPlaying() {
+		DialogPlayer dialog = GetComponent<DialogPlayer>();
+		return playing || (dialog != null && dialog.IsPlaying());
+	}
+
+	public bool IsCurrentSceneEscapable() {
+		return playing && escapable;
+	}
+
+	public void EscapeCurrentCutscene() {
+		if (IsCurrentSceneEscapable()) {
+			playing = false;
+			usingCutsceneCamera = false;
+		}
+	}
+}

@@ -1,0 +1,2 @@
+public class DayManager : Manager<DayManager> {
+}

@@ -1,0 +1,2 @@
+public class MusicManager : Manager<MusicManager> {
+}

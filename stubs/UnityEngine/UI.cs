@@ -1,0 +1,44 @@
+// Stand-in for the Unity engine (not Unity's code): uGUI graphics and containers (Text, Image, RawImage, ScrollRect, LayoutGroup, CanvasGroup, Canvas).
+namespace UnityEngine {
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public class CanvasGroup : Behaviour {
+		public float alpha = 1;
+		public bool interactable = true, blocksRaycasts = true;
+	}
+
+	public class Canvas : Behaviour {
+		public static void ForceUpdateCanvases() {}
+	}
+}
+
+namespace UnityEngine.UI {
+	public class Graphic : MonoBehaviour {
+		public Color color = Color.white;
+	}
+
+	public class Text : Graphic {
+		public string text = "";
+		public Font font;
+		public int fontSize = 14;
+		public TextAnchor alignment;
+	}
+
+	public class Image : Graphic {
+		public Sprite sprite;
+		float fill = 1;
+		public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
+	}
+
+	public class RawImage : Graphic {
+		public Texture texture;
+		public Rect uvRect = new Rect(0, 0, 1, 1);
+	}
+
+	public class ScrollRect : MonoBehaviour {
+		float pos = 1;
+		public float verticalNormalizedPosition { get => pos; set => pos = Mathf.Clamp01(value); }
+	}
+
+	public class LayoutGroup : MonoBehaviour {}
+}
