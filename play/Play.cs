@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -44,7 +45,7 @@ public static class Play {
 	}
 
 	// One command; false ends the program.
-	static bool Run(string line) {
+	public static bool Run(string line) {
 		int sp = line.IndexOf(' ');
 		string cmd = sp < 0 ? line : line.Substring(0, sp);
 		string arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
@@ -94,7 +95,7 @@ public static class Play {
 			}
 			break;
 		case "print":
-			Print();
+			Console.Write(ScreenText());
 			break;
 		case "quit":
 			return false;
@@ -143,7 +144,7 @@ public static class Play {
 	}
 
 	// The first object whose path, clone suffixes left out, is the given path or ends with it.
-	static GameObject Find(string path) {
+	public static GameObject Find(string path) {
 		foreach (GameObject root in EngineHost.roots.ToList()) {
 			foreach (Transform t in All(root.transform)) {
 				string p = PathOf(t);
@@ -157,17 +158,19 @@ public static class Play {
 
 	// What a player sees: each active UI object outside faded-out or transparent groups, then the
 	// IMGUI calls of the last frame.
-	static void Print() {
-		Console.WriteLine("== frame " + Time.frameCount + " level " + Application.loadedLevelName + " state " + GameManager.GetGameState() + "/" + GameManager.GetInGameState());
+	public static string ScreenText() {
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("== frame " + Time.frameCount + " level " + Application.loadedLevelName + " state " + GameManager.GetGameState() + "/" + GameManager.GetInGameState());
 		foreach (GameObject root in EngineHost.roots.ToList()) {
-			Print(root.transform);
+			Print(root.transform, sb);
 		}
 		foreach (string call in GUI.drawn) {
-			Console.WriteLine("gui " + call);
+			sb.AppendLine("gui " + call);
 		}
+		return sb.ToString();
 	}
 
-	static void Print(Transform t) {
+	static void Print(Transform t, StringBuilder sb) {
 		GameObject go = t.gameObject;
 		Animator anim = go.GetComponent<Animator>();
 		CanvasGroup group = go.GetComponent<CanvasGroup>();
@@ -195,10 +198,10 @@ public static class Play {
 			s += " value:" + dropdown.value + (dropdown.value < dropdown.options.Count ? " (" + dropdown.options[dropdown.value].text + ")" : "");
 		}
 		if (s != "") {
-			Console.WriteLine(PathOf(t) + s);
+			sb.AppendLine(PathOf(t) + s);
 		}
 		for (int i = 0; i < t.childCount; i++) {
-			Print(t.GetChild(i));
+			Print(t.GetChild(i), sb);
 		}
 	}
 }
