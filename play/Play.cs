@@ -26,6 +26,9 @@ public static class Play {
 			}
 		}
 		Directory.CreateDirectory(Application.persistentDataPath);
+		// As the player, the quality and screen size kept in PlayerPrefs come back at start.
+		QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("UnityGraphicsQuality", QualitySettings.GetQualityLevel()));
+		Screen.SetResolution(PlayerPrefs.GetInt("Screenmanager Resolution Width", Screen.width), PlayerPrefs.GetInt("Screenmanager Resolution Height", Screen.height), true);
 		MasterManager.Get();
 		string line;
 		while (!EngineHost.quit && (line = Console.ReadLine()) != null) {
@@ -143,12 +146,16 @@ public static class Play {
 		}
 	}
 
-	// The first object whose path, clone suffixes left out, is the given path or ends with it.
+	// The first object whose path, clone suffixes left out, is the given path or ends with it;
+	// PATH#N is the Nth (from 0) of them, e.g. one of a page's rows of the same name.
 	public static GameObject Find(string path) {
+		int hash = path.LastIndexOf('#');
+		int n = hash < 0 ? 0 : int.Parse(path.Substring(hash + 1));
+		string want = hash < 0 ? path : path.Substring(0, hash);
 		foreach (GameObject root in EngineHost.roots.ToList()) {
 			foreach (Transform t in All(root.transform)) {
 				string p = PathOf(t);
-				if (p == path || p.EndsWith("/" + path)) {
+				if ((p == want || p.EndsWith("/" + want)) && n-- == 0) {
 					return t.gameObject;
 				}
 			}
@@ -192,6 +199,10 @@ public static class Play {
 		Slider slider = go.GetComponent<Slider>();
 		if (slider != null) {
 			s += " value:" + slider.value.ToString(CultureInfo.InvariantCulture);
+		}
+		ScrollRect scroll = go.GetComponent<ScrollRect>();
+		if (scroll != null) {
+			s += " scroll:" + scroll.verticalNormalizedPosition.ToString(CultureInfo.InvariantCulture);
 		}
 		Dropdown dropdown = go.GetComponent<Dropdown>();
 		if (dropdown != null) {

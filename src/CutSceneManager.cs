@@ -22,9 +22,10 @@ public class CutSceneManager : MonoBehaviour {
 		return usingCutsceneCamera;
 	}
 
+	// The scene or its camera; a dialog alone leaves the HUD up (UIManager shows it in the Dialog
+	// state, and priced answers show the money counter).
 	public bool IsAnythingPlaying() {
-		DialogPlayer dialog = GetComponent<DialogPlayer>();
-		return playing || (dialog != null && dialog.IsPlaying());
+		return playing || usingCutsceneCamera;
 	}
 
 	public bool IsCurrentSceneEscapable() {

@@ -2550,11 +2550,11 @@ public class UIManager : MonoBehaviour
 			linkMoneyText.text = "" + SavedGame.Get().hero.money;
 
 			// Update Link Items
-			linkItemMenu.Find( "regenFruit" ).GetComponentInChildren<Text>().text = "" + SavedGame.Get().hero.items[(int)ItemName.RegenFruit].ammo; // fruit ( 5 / 5 )
-			linkItemMenu.Find( "apple" ).GetComponentInChildren<Text>().text = "" + SavedGame.Get().hero.items[(int)ItemName.Apple].ammo; // apple ( 5 / 5 )
-			linkItemMenu.Find( "arrow" ).GetComponentInChildren<Text>().text = "" + SavedGame.Get().hero.items[(int)ItemName.Arrow].ammo; // arrow ( 5 / 5 )
-			linkItemMenu.Find( "magneticArrow" ).GetComponentInChildren<Text>().text = "" + SavedGame.Get().hero.items[(int)ItemName.MagneticArrow].ammo; // magnetic arrow ( 5 / 5 )
-			linkItemMenu.Find( "bomb" ).GetComponentInChildren<Text>().text = "" + SavedGame.Get().hero.items[(int)ItemName.Bomb].ammo; // bomb ( 5 / 5 )
+			linkItemMenu.Find( "regenFruit" ).GetComponentInChildren<Text>( true ).text = "" + SavedGame.Get().hero.items[(int)ItemName.RegenFruit].ammo; // fruit ( 5 / 5 )
+			linkItemMenu.Find( "apple" ).GetComponentInChildren<Text>( true ).text = "" + SavedGame.Get().hero.items[(int)ItemName.Apple].ammo; // apple ( 5 / 5 )
+			linkItemMenu.Find( "arrow" ).GetComponentInChildren<Text>( true ).text = "" + SavedGame.Get().hero.items[(int)ItemName.Arrow].ammo; // arrow ( 5 / 5 )
+			linkItemMenu.Find( "magneticArrow" ).GetComponentInChildren<Text>( true ).text = "" + SavedGame.Get().hero.items[(int)ItemName.MagneticArrow].ammo; // magnetic arrow ( 5 / 5 )
+			linkItemMenu.Find( "bomb" ).GetComponentInChildren<Text>( true ).text = "" + SavedGame.Get().hero.items[(int)ItemName.Bomb].ammo; // bomb ( 5 / 5 )
 
 			// Link Icons
 			linkItemMenu.Find( "slingshot" ).gameObject.SetActive( SavedGame.Get().hero.items[(int)ItemName.Stones].enabled ); // stone ( inf 1 / 5 )

@@ -65,6 +65,9 @@ namespace UnityEngine {
 		public static void SetResolution(int w, int h, bool full) {
 			width = w; height = h;
 			currentResolution = new Resolution(w, h, 60);
+			// As the player, it keeps the size in PlayerPrefs for the next start.
+			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
 		}
 	}
 
@@ -72,7 +75,10 @@ namespace UnityEngine {
 		static int level = 3;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int i, bool applyExpensiveChanges = true) { level = Math.Clamp(i, 0, 5); }
+		public static void SetQualityLevel(int i, bool applyExpensiveChanges = true) {
+			level = Math.Clamp(i, 0, 5);
+			PlayerPrefs.SetInt("UnityGraphicsQuality", level);
+		}
 	}
 
 	public enum CursorLockMode { None, Locked, Confined }

@@ -12,7 +12,8 @@ namespace UnityEngine {
 		public static int depth;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		// One line per call: "Label [x,y,w,h] text", "Texture [..] name", "Button [..] text or name",
-		// then the tint "(r,g,b,a)" when not white and "rot <degrees>" when GUI.matrix rotates.
+		// then the tint "(r,g,b,a)" when not white, "rot <degrees>" when GUI.matrix rotates and a
+		// label's alignment when not UpperLeft.
 		public static readonly List<string> drawn = new List<string>();
 
 		public static void ClearRecord() {
@@ -27,7 +28,10 @@ namespace UnityEngine {
 			if (image) Add("Texture", r, image.name, color);
 		}
 		public static void Label(Rect r, string text) { Label(r, text, skin.label); }
-		public static void Label(Rect r, string text, GUIStyle style) { Add("Label", r, text, Tint(style)); }
+		public static void Label(Rect r, string text, GUIStyle style) {
+			Add("Label", r, text, Tint(style));
+			if (style.alignment != TextAnchor.UpperLeft) drawn[drawn.Count - 1] += " " + style.alignment;
+		}
 		public static bool Button(Rect r, string text) { return Button(r, text, skin.button); }
 		public static bool Button(Rect r, string text, GUIStyle style) {
 			Add("Button", r, text, Tint(style));

@@ -70,13 +70,16 @@ namespace UnityEngine {
 		}
 	}
 
-	// Layout only: the rect comes from the anchors and offsets inside the parent's rect (the root's is the screen).
+	// Layout only: the rect comes from the anchors and offsets inside the parent's rect (the root's is the screen),
+	// or from the parent's LayoutGroup.
 	public class RectTransform : Transform {
 		public Vector2 anchorMin, anchorMax, offsetMin, offsetMax, pivot = new Vector2(.5f, .5f);
 
 		// The rectangle in screen pixels (origin bottom-left).
 		internal Rect ScreenRect() {
 			Rect p = par is RectTransform r ? r.ScreenRect() : new Rect(0, 0, Screen.width, Screen.height);
+			UI.LayoutGroup g = par != null ? par.GetComponent<UI.LayoutGroup>() : null;
+			if (g != null) return g.RowRect(p, GetSiblingIndex());
 			float x0 = p.x + anchorMin.x * p.width + offsetMin.x, y0 = p.y + anchorMin.y * p.height + offsetMin.y;
 			float x1 = p.x + anchorMax.x * p.width + offsetMax.x, y1 = p.y + anchorMax.y * p.height + offsetMax.y;
 			return new Rect(x0, y0, x1 - x0, y1 - y0);

@@ -40,5 +40,15 @@ namespace UnityEngine.UI {
 		public float verticalNormalizedPosition { get => pos; set => pos = Mathf.Clamp01(value); }
 	}
 
-	public class LayoutGroup : MonoBehaviour {}
+	// Stacks its children from its top as rows of one height (Unity's groups size them from their
+	// content), moved up by the scroll of the ScrollRect above it.
+	public class LayoutGroup : MonoBehaviour {
+		const float rowHeight = 100;
+
+		internal Rect RowRect(Rect p, int i) {
+			ScrollRect sr = GetComponentInParent<ScrollRect>();
+			float scroll = sr == null ? 0 : (1 - sr.verticalNormalizedPosition) * Mathf.Max(0, transform.childCount * rowHeight - p.height);
+			return new Rect(p.x, p.yMax - (i + 1) * rowHeight + scroll, p.width, rowHeight);
+		}
+	}
 }
