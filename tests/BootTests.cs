@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -38,15 +36,7 @@ public class BootTests : GameTest {
 
 	[Fact]
 	public void StartProgramShowsTheMainMenu() {
-		string play = Path.Combine(System.AppContext.BaseDirectory, "play.dll");
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + play + "\" --data \"" + data + "\"") {
-			RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
-		};
-		using Process p = Process.Start(start);
-		p.StandardInput.Write("frames 30\nprint\nclick mainMenu/buttons/quit\nframes 1\nprint\n");
-		p.StandardInput.Close();
-		string output = p.StandardOutput.ReadToEnd();
-		p.WaitForExit();
+		string output = StartProgram("frames 30\nprint\nclick mainMenu/buttons/quit\nframes 1\nprint\n");
 		Assert.Contains("state Menu/Normal", output);
 		Assert.Contains("mainMenu/buttons/options/text \"Options\"", output);
 		// Quit ends the program before the last print.

@@ -1,6 +1,9 @@
 using System;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -50,5 +53,27 @@ public abstract class GameTest : IDisposable {
 
 	protected static string Screen() {
 		return Play.ScreenText();
+	}
+
+	protected static string Txt(string path) {
+		return Find<Text>(path).text;
+	}
+
+	protected static string Anim(string path) {
+		return Find<Animator>(path).state;
+	}
+
+	// The start program run on this test's data folder with the given commands; what it prints.
+	protected string StartProgram(string input) {
+		string play = Path.Combine(AppContext.BaseDirectory, "play.dll");
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + play + "\" --data \"" + data + "\"") {
+			RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
+		};
+		using Process p = Process.Start(start);
+		p.StandardInput.Write(input);
+		p.StandardInput.Close();
+		string output = p.StandardOutput.ReadToEnd();
+		p.WaitForExit();
+		return output;
 	}
 }

@@ -13,8 +13,6 @@ public class HudTests : GameTest {
 	static Hero H => G.hero;
 	static string Help => Txt("canvas/help/text");
 	static MainCharacterControl P => MasterManager.playerControl;
-	static string St(string path) => Find<Animator>(path).state;
-	static string Txt(string path) => Find<Text>(path).text;
 	static string Spr(string path) => Find<Image>(path).sprite.name;
 	static GameObject Sel => EventSystem.current.currentSelectedGameObject;
 	static GameManager.InGameState In => GameManager.GetInGameState();
@@ -30,25 +28,25 @@ public class HudTests : GameTest {
 		Assert.Equal(Color.white, Find<Image>("hud/life/heart2").color);
 		Assert.Equal(0.5f, Find<Image>("hud/life/heart3").color.a);
 		Assert.False(Find("hud/life/heart4").activeSelf);
-		Assert.Equal("FadeInFadeIn", St("hud/life") + St("hud/climb"));
+		Assert.Equal("FadeInFadeIn", Anim("hud/life") + Anim("hud/climb"));
 		Assert.Equal(0.5f, Find<Image>("hud/climb/force").fillAmount);
 		Assert.Equal("bomb", Spr("hud/items/secondary"));
 
 		// One unit a frame; shown delayMoneyUsed seconds after a use.
-		Assert.Equal("FadeOut", St("hud/money"));
+		Assert.Equal("FadeOut", Anim("hud/money"));
 		UI.SetLastTimeMoneyUse();
 		Run("frames 3");
 		Assert.Equal("3", Txt("hud/money/text"));
-		Assert.Equal("FadeIn", St("hud/money"));
+		Assert.Equal("FadeIn", Anim("hud/money"));
 		H.money = 2;
 		Run("frames 2");
 		Assert.Equal("3", Txt("hud/money/text"));
 		Run("frames 180");
-		Assert.Equal("FadeOut", St("hud/money"));
+		Assert.Equal("FadeOut", Anim("hud/money"));
 
 		H.life = 4; H.climbForce = 100;
 		Run("frames 1");
-		Assert.Equal("FadeOutFadeOut", St("hud/life") + St("hud/climb"));
+		Assert.Equal("FadeOutFadeOut", Anim("hud/life") + Anim("hud/climb"));
 
 		// Aiming: ammo, scale from the charge, colour from the range.
 		P.showTarget = true; P.selectedItem = ItemName.Arrow; P.weaponDistance = 5; H.items[2].ammo = 7;
@@ -77,10 +75,10 @@ public class HudTests : GameTest {
 		Run("frames 1");
 		Assert.Equal(0f, Alpha);
 
-		Assert.Equal("FadeOut", St("canvas/saving"));
+		Assert.Equal("FadeOut", Anim("canvas/saving"));
 		SaveLoadManager.Get().Save("slot9.sav", false);
 		Run("frames 1");
-		Assert.Equal("FadeIn", St("canvas/saving"));
+		Assert.Equal("FadeIn", Anim("canvas/saving"));
 	}
 
 	[Fact]
@@ -92,7 +90,7 @@ public class HudTests : GameTest {
 		Run("hold E", "hold Backspace", "frames 1", "release E", "release Backspace", "frames 1");
 		Assert.Equal(GameManager.InGameState.WeaponMenu, In);
 		Assert.True(G.story.ContainsKey("itemMenuOpened"));
-		Assert.Equal("FadeIn", St("canvas/itemMenu"));
+		Assert.Equal("FadeIn", Anim("canvas/itemMenu"));
 		Assert.Equal("4", Txt("itemMenu/button (5)/text"));
 		Assert.True(Find("itemMenu/button (5)/icon").activeSelf);
 		Assert.False(Find("itemMenu/button (3)/icon").activeSelf);
@@ -114,7 +112,7 @@ public class HudTests : GameTest {
 		Assert.Equal(GameManager.InGameState.WeaponMenu, In);
 
 		Run("press mouse1", "frames 1");
-		Assert.Equal("FadeOut", St("canvas/itemMenu"));
+		Assert.Equal("FadeOut", Anim("canvas/itemMenu"));
 		// Pad: the stick's button, then A.
 		Run("press pad:Y", "axis Left Stick X 0.7", "axis Left Stick Y 0.7", "frames 1", "press pad:A", "frames 1");
 		Assert.Equal(ItemName.Arrow, G.controls.secondary);
@@ -136,14 +134,14 @@ public class HudTests : GameTest {
 			Assert.Equal(k.sprite != null, Find("canvas/help/image").activeSelf);
 			if (k.sprite != null) Assert.Equal(k.sprite, Spr("canvas/help/image"));
 		}
-		Assert.Equal("FadeIn", St("canvas/help"));
+		Assert.Equal("FadeIn", Anim("canvas/help"));
 		Run("axis Left Stick X 0.1");
 		UI.SetHelp("move");
 		Run("frames 1");
 		Assert.Equal(C + "Left Stick " + E + "Move", Help);
 		UI.ClearHelp();
 		Run("frames 1");
-		Assert.Equal("FadeOut", St("canvas/help"));
+		Assert.Equal("FadeOut", Anim("canvas/help"));
 	}
 
 	[Fact]
@@ -185,31 +183,31 @@ public class HudTests : GameTest {
 	public void HelpBarSidePanelsAndSkipHintFollowMenuAndDevice() {
 		Boot();
 		Run("press Backspace", "frames 1");
-		Assert.Equal("FadeIn", St("canvas/helpBar"));
+		Assert.Equal("FadeIn", Anim("canvas/helpBar"));
 		Assert.Equal(C + "Return " + E + "Select", Txt("bar/help/text"));
 		Assert.False(Find("bar/help2").activeSelf);
 		Run("click mainMenu/buttons/options", "frames 1");
 		Assert.True(Find("bar/help2").activeSelf);
 		Run("mouse 5 5", "frames 1");
-		Assert.Equal("FadeOut", St("canvas/helpBar"));
+		Assert.Equal("FadeOut", Anim("canvas/helpBar"));
 		Run("click optionsMenu/buttons/back", "click mainMenu/buttons/play", "frames 240", "press E", "frames 1");
-		Assert.Equal("FadeIn", St("canvas/helpBar"));
+		Assert.Equal("FadeIn", Anim("canvas/helpBar"));
 		Assert.Equal(C + "E " + E + "Back", Txt("bar/help3/text"));
 		Run("press Backspace", "frames 1");
 
 		UI.SetLeftHelp("tutoBo");
 		UI.SetRightHelp("regenFruit");
 		Run("frames 1");
-		Assert.Equal("FadeIn", St("canvas/leftHelp"));
+		Assert.Equal("FadeIn", Anim("canvas/leftHelp"));
 		Assert.Equal("Attack", Txt("leftHelp/row0/text"));
 		Assert.Equal(C + "Left Shift " + E + "Block", Txt("leftHelp/row2/text"));
-		Assert.Equal("FadeOut", St("canvas/rightHelp"));
+		Assert.Equal("FadeOut", Anim("canvas/rightHelp"));
 		G.inventory["link"] = 1;
 		Run("press Tab", "frames 1");
 		UI.SetLinkInventoryState();
 		Run("frames 1");
-		Assert.Equal("FadeOut", St("canvas/leftHelp"));
-		Assert.Equal("FadeIn", St("canvas/rightHelp"));
+		Assert.Equal("FadeOut", Anim("canvas/leftHelp"));
+		Assert.Equal("FadeIn", Anim("canvas/rightHelp"));
 		Assert.Equal("rmb", Spr("rightHelp/row2/image"));
 		Assert.False(Find("rightHelp/row3").activeSelf);
 		UI.SetLinkMapState();
@@ -221,13 +219,13 @@ public class HudTests : GameTest {
 		GameManager.SetPlayInGameState();
 		MasterManager.cutSceneManager.playing = true;
 		Run("press mouse0", "frames 1");
-		Assert.Equal("FadeOut", St("infoPanel/info"));
+		Assert.Equal("FadeOut", Anim("infoPanel/info"));
 		MasterManager.cutSceneManager.escapable = true;
 		Run("press mouse0", "frames 100");
-		Assert.Equal("FadeIn", St("infoPanel/info"));
+		Assert.Equal("FadeIn", Anim("infoPanel/info"));
 		Assert.Equal("Skip the sequence", Txt("info/text"));
 		Run("frames 30");
-		Assert.Equal("FadeOut", St("infoPanel/info"));
+		Assert.Equal("FadeOut", Anim("infoPanel/info"));
 	}
 
 	[Fact]
@@ -248,13 +246,13 @@ public class HudTests : GameTest {
 		Assert.True(H.missions[1].advertisedNew);
 		// The unread hint: 2 s of played time after the banner, until read.
 		Run("frames 110");
-		Assert.Equal("FadeOut", St("hud/unread"));
+		Assert.Equal("FadeOut", Anim("hud/unread"));
 		Run("frames 20");
-		Assert.Equal("FadeIn", St("hud/unread"));
+		Assert.Equal("FadeIn", Anim("hud/unread"));
 		Assert.Equal(C + "Tab " + E + "New mission", Txt("hud/unread/text"));
 		H.missions[1].read = true;
 		Run("frames 1");
-		Assert.Equal("FadeOut", St("hud/unread"));
+		Assert.Equal("FadeOut", Anim("hud/unread"));
 
 		// Not while the screen is faded.
 		UI.SetFadeGoal(Color.black, 0.01f);
@@ -276,7 +274,7 @@ public class HudTests : GameTest {
 		DialogPlayer dialog = MasterManager.dialogPlayer;
 		dialog.playing = dialog.proposingAnswers = true;
 		UI.ShowDialogPanel();
-		Assert.Equal("FadeIn", St("dialogUI/dialogPanel"));
+		Assert.Equal("FadeIn", Anim("dialogUI/dialogPanel"));
 		UI.SetAnswerNb(3);
 		Assert.True(Find("answerAnchor/answer2").activeSelf);
 		Assert.False(Find("answerAnchor/answer3").activeSelf);
@@ -289,14 +287,14 @@ public class HudTests : GameTest {
 		Assert.Equal("30", Txt("answer1/money/labelMoney"));
 		Assert.False(Find("answer2/money").activeSelf);
 		Run("frames 1");
-		Assert.Equal("FadeIn", St("hud/money"));
+		Assert.Equal("FadeIn", Anim("hud/money"));
 
 		Run("click answerAnchor/answer0");
 		Assert.Equal(-1, dialog.selectedAnswer);
 		Run("click answerAnchor/answer1/label");
 		Assert.Equal(1, dialog.selectedAnswer);
 		UI.CloseDialogPanel();
-		Assert.Equal("FadeOut", St("dialogUI/dialogPanel"));
+		Assert.Equal("FadeOut", Anim("dialogUI/dialogPanel"));
 	}
 
 	[Fact]

@@ -15,8 +15,6 @@ public class LinkTests : GameTest {
 	static bool On(string path) { return Find(path).activeSelf; }
 	static bool RowOn(string page, int i, string child) { return Row(page, i).Find(child).gameObject.activeSelf; }
 	static string Marker(int i) { return Find(Map + "map").transform.GetChild(i).GetComponentInChildren<Text>().text; }
-	static string Txt(string path) { return Find<Text>(path).text; }
-	static string State(string path) { return Find<Animator>(path).state; }
 	static string Line(string key) { return MasterManager.Get().globalLocalization.GetLine(key); }
 	static string[] Times(int n, string c) { return Enumerable.Repeat(c, n).ToArray(); }
 
@@ -64,10 +62,10 @@ public class LinkTests : GameTest {
 		Assert.True(On(M + "buttons/animals"));
 
 		Run("hover " + M + "buttons/map");
-		Assert.Equal("FadeIn", State(M + "details"));
+		Assert.Equal("FadeIn", Anim(M + "details"));
 		Assert.Contains(Line("linkMapHelp"), Txt(M + "details/text"));
 		Run("hover " + M + "title");
-		Assert.Equal("FadeOut", State(M + "details"));
+		Assert.Equal("FadeOut", Anim(M + "details"));
 
 		// A row per enabled mission: done ones green with the mark, unread ones with the icon.
 		Run("click " + M + "buttons/missions", "frames 2");
@@ -79,19 +77,19 @@ public class LinkTests : GameTest {
 		Assert.Contains("The egg", Txt(L + "missions/label/text"));
 		Assert.Equal("The eagle|Eagle island|" + Line("theEggWhat") + "|50",
 			string.Join("|", new[] { "who", "where", "desc", "howMuch" }.Select(k => Txt(L + "missions/" + k + "/text"))));
-		Assert.Equal("FadeIn", State(L + "missions/howMuch"));
+		Assert.Equal("FadeIn", Anim(L + "missions/howMuch"));
 		Assert.True(g.hero.missions[1].read);
 		Assert.False(RowOn("missions", 1, "message"));
 
 		// Back to main and in again: the selection comes back.
 		Run("press Backspace", "frames 1");
-		Assert.Equal("FadeIn", State(L + "main"));
+		Assert.Equal("FadeIn", Anim(L + "main"));
 		Run("click " + M + "buttons/missions", "frames 1");
 		Assert.Same(Row("missions", 1).gameObject, EventSystem.current.currentSelectedGameObject);
 		// A mission enabled later gets its row; no reward hides the reward box.
 		g.hero.EnableMission("theBoDojo");
 		Run("frames 1", "click " + Rows("missions") + "missionRow#2", "frames 1");
-		Assert.Equal("FadeOut", State(L + "missions/howMuch"));
+		Assert.Equal("FadeOut", Anim(L + "missions/howMuch"));
 		// HackBack to main, then (a counted item not held) to play.
 		Run("press mouse1", "frames 1", "press mouse1", "frames 1");
 		Assert.Equal(IGS.Normal, GameManager.GetInGameState());
@@ -114,7 +112,7 @@ public class LinkTests : GameTest {
 		int[] helpRows = { 0, 2, 3, 3, 4 };
 		for (int i = 0; i < helpRows.Length; i++) {
 			Run("hover " + Rows("inventory") + "itemRow#" + i, "frames 1");
-			Assert.Equal(helpRows[i] == 0 ? "FadeOut" : "FadeIn", State("canvas/rightHelp"));
+			Assert.Equal(helpRows[i] == 0 ? "FadeOut" : "FadeIn", Anim("canvas/rightHelp"));
 			for (int r = 0; r < 4 && helpRows[i] > 0; r++) {
 				Assert.Equal(r < helpRows[i], On("rightHelp/row" + r));
 			}
@@ -154,8 +152,8 @@ public class LinkTests : GameTest {
 			d.Clear();
 			Run("frames 1");
 			Assert.Equal(Line("no" + char.ToUpper(page[0]) + page.Substring(1)), Txt(L + page + "/nothing/text"));
-			Assert.Equal("FadeIn", State(L + page + "/nothing"));
-			Assert.Equal("FadeOut", State(L + page + "/Scroll View"));
+			Assert.Equal("FadeIn", Anim(L + page + "/nothing"));
+			Assert.Equal("FadeOut", Anim(L + page + "/Scroll View"));
 			Run("press Backspace", "frames 1");
 		}
 	}

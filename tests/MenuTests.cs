@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,32 +10,17 @@ public class MenuTests : GameTest {
 	static UIManager UI => UIManager.Get();
 	static UIManager.MenuState Menu => UI.GetMenuState();
 	static GameManager.GameState State => GameManager.GetGameState();
-	static string St(string path) => Find<Animator>(path).state;
 	static string Row(int i) => Find<Text>(Rows + i + "/label").text;
-
-	// The start program on this test's data folder; its output.
-	string Start(string input) {
-		string play = Path.Combine(System.AppContext.BaseDirectory, "play.dll");
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + play + "\" --data \"" + data + "\"") {
-			RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
-		};
-		using Process p = Process.Start(start);
-		p.StandardInput.Write(input);
-		p.StandardInput.Close();
-		string output = p.StandardOutput.ReadToEnd();
-		p.WaitForExit();
-		return output;
-	}
 
 	[Fact]
 	public void MainMenuOpensOptionsControlsAndLoadAndBackReturnsToIt() {
 		Boot();
 		Run("click mainMenu/buttons/options", "frames 2");
 		Assert.Equal(UIManager.MenuState.Options, Menu);
-		Assert.Equal("FadeIn", St("canvas/optionsMenu"));
+		Assert.Equal("FadeIn", Anim("canvas/optionsMenu"));
 		Run("click optionsMenu/buttons/controls", "frames 2");
 		Assert.True(UI.controlMapper.isOpen);
-		Assert.Equal("FadeOut", St("canvas/optionsMenu"));
+		Assert.Equal("FadeOut", Anim("canvas/optionsMenu"));
 		// Back is not sent in Controls: only the mapper's own cancel closes it, then Options come back.
 		Run("press mouse1", "frames 2");
 		Assert.True(UI.controlMapper.isOpen);
@@ -46,10 +30,10 @@ public class MenuTests : GameTest {
 		Run("press mouse1", "frames 2");
 		Assert.Equal(UIManager.MenuState.MainMenu, Menu);
 		Run("click mainMenu/buttons/load", "frames 2");
-		Assert.Equal("FadeIn", St("canvas/saveMenu"));
+		Assert.Equal("FadeIn", Anim("canvas/saveMenu"));
 		Run("click saveMenu/back", "frames 2");
 		Assert.Equal(UIManager.MenuState.MainMenu, Menu);
-		Assert.Equal("FadeIn", St("canvas/mainMenu"));
+		Assert.Equal("FadeIn", Anim("canvas/mainMenu"));
 		Assert.Equal(GameManager.GameState.Menu, State);
 		Run("click mainMenu/buttons/quit");
 		Assert.True(EngineHost.quit);
@@ -57,7 +41,7 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void OptionsAreSavedAndComeBackInTheNextStartOfTheProgram() {
-		string first = Start("frames 30\nclick mainMenu/buttons/options\nframes 2\nprint\n" +
+		string first = StartProgram("frames 30\nclick mainMenu/buttons/options\nframes 2\nprint\n" +
 			"slider optionsMenu/buttons/musicSlider 0.3\nslider optionsMenu/buttons/soundSlider 0.6\n" +
 			"dropdown optionsMenu/buttons/languageDropdown 1\ndropdown optionsMenu/buttons/qualityDropdown 1\n" +
 			"dropdown optionsMenu/buttons/resolutionDropdown 2\nclick optionsMenu/buttons/back\nframes 2\nprint\n" +
@@ -71,7 +55,7 @@ public class MenuTests : GameTest {
 		Assert.Equal(0.6f, PlayerPrefs.GetFloat("MasterSoundVolume"));
 		Assert.Equal(1, PlayerPrefs.GetInt("UnityGraphicsQuality"));
 
-		string second = Start("frames 30\nclick mainMenu/buttons/options\nframes 2\nprint\n");
+		string second = StartProgram("frames 30\nclick mainMenu/buttons/options\nframes 2\nprint\n");
 		Assert.Contains("musicSlider value:0.3", second);
 		Assert.Contains("soundSlider value:0.6", second);
 		Assert.Contains("languageDropdown value:1 (Français)", second);
@@ -87,7 +71,7 @@ public class MenuTests : GameTest {
 		SavedGame.Get().hero.money = 50;
 		Run("click mainMenu/buttons/play", "frames 30");
 		Assert.Equal(UIManager.MenuState.MainMenu, Menu);
-		Assert.Equal("FadeOut", St("canvas/mainMenu"));
+		Assert.Equal("FadeOut", Anim("canvas/mainMenu"));
 		Assert.Equal(0, SavedGame.Get().hero.money);
 		Assert.True(File.Exists(Path.Combine(data, "slot1.sav")));
 		// Half a second of a two-second fade to white; the level waits for it.
@@ -99,7 +83,7 @@ public class MenuTests : GameTest {
 		Assert.Equal(GameManager.GameState.Game, State);
 		Assert.Equal("thiefGuild", Application.loadedLevelName);
 		Assert.Equal("thiefGuild", SavedGame.Get().level);
-		Assert.Equal("FadeIn", St("canvas/hud"));
+		Assert.Equal("FadeIn", Anim("canvas/hud"));
 		Assert.Equal(0f, UI.GetFadeAlpha());
 	}
 
@@ -180,13 +164,13 @@ public class MenuTests : GameTest {
 		NewGame();
 		Run("press Escape", "frames 2");
 		Assert.Equal(UIManager.MenuState.InGameMenu, Menu);
-		Assert.Equal("FadeIn", St("canvas/inGameMenu"));
+		Assert.Equal("FadeIn", Anim("canvas/inGameMenu"));
 		float played = SavedGame.Get().playedTime;
 		Run("frames 10");
 		Assert.Equal(played, SavedGame.Get().playedTime);
 		Run("press Escape", "frames 2");
 		Assert.Equal(GameManager.GameState.Game, State);
-		Assert.Equal("FadeOut", St("canvas/inGameMenu"));
+		Assert.Equal("FadeOut", Anim("canvas/inGameMenu"));
 		Run("press pad:Start", "frames 2", "press pad:B", "frames 2");
 		Assert.Equal(GameManager.GameState.Game, State);
 		Run("press Escape", "frames 2", "press mouse1", "frames 2");
