@@ -63,16 +63,19 @@ namespace UnityEngine {
 			}
 		}
 		public static void SetResolution(int w, int h, bool full) {
-			width = w; height = h;
-			currentResolution = new Resolution(w, h, 60);
+			Set(w, h);
 			// As the player, it keeps the size in PlayerPrefs for the next start.
 			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
 			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
 		}
+		internal static void Set(int w, int h) {
+			width = w; height = h;
+			currentResolution = new Resolution(w, h, 60);
+		}
 	}
 
 	public static class QualitySettings {
-		static int level = 3;
+		internal static int level = 3;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int i, bool applyExpensiveChanges = true) {

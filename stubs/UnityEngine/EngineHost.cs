@@ -32,8 +32,9 @@ namespace UnityEngine {
 			EventSystems.EventSystem.current = null;
 			Application.loadedLevelName = "";
 			quit = false;
-			Screen.SetResolution(1920, 1080, true);
-			QualitySettings.SetQualityLevel(3);
+			// Straight to the defaults: the setters would also write the PlayerPrefs being dropped.
+			Screen.Set(1920, 1080);
+			QualitySettings.level = 3;
 			Cursor.visible = true;
 			Cursor.lockState = CursorLockMode.None;
 			PlayerPrefs.data = null;
