@@ -2990,6 +2990,8 @@ public class UIManager : MonoBehaviour
 
 	private void SaveNoCheck( int s )
 	{
+		SaveLoadManager.Get().Save( "slot" + s + saveExtension, true );
+		ReadSaves();
 	}
 
 	private void SaveNew( int i )
@@ -3041,6 +3043,14 @@ public class UIManager : MonoBehaviour
 			m.offsetMax = new Vector2( 0f, startY - i * 60f );
 			m.localScale = Vector3.one;
 			b.onClick.AddListener( delegate () {
+				// Rows wait for ReadSaves, which swaps each slot into the live game while it reads.
+				if( isSaving ) {
+					return;
+				}
+				if( menuState == MenuState.SaveMenu ) {
+					SaveEmptyCheck( j );
+					return;
+				}
 				SaveNew( j );
 			} );
 			// Hover or pad selection previews the slot.

@@ -133,11 +133,42 @@ public class MenuTests : GameTest {
 		SaveLoadManager.Get().CreateAndSaveNewSlot(false);
 		Run("frames 2");
 		Assert.StartsWith("4 - Thieves' guild", Row(3));
-		// The unreadable row closes the menus and the game goes on as it was.
-		Run("click " + Rows + "2", "frames 100");
+		// In the Load panel the unreadable row closes the menus and the game goes on as it was.
+		Run("press Escape", "frames 2", "press Escape", "frames 2", "click inGameMenu/buttons/load", "frames 5", "click " + Rows + "2", "frames 100");
 		Assert.Equal(GameManager.GameState.Game, State);
 		Assert.Equal("thiefGuild", Application.loadedLevelName);
 		Assert.Equal(7, SavedGame.Get().hero.money);
+	}
+
+	[Fact]
+	public void ARowOfTheSavePanelTakesThePlayedGameAndTheLoadPanelGivesItBack() {
+		NewGame();
+		SaveLoadManager.Get().CreateAndSaveNewSlot(false);
+		Run("frames 120");
+		SavedGame.Get().hero.money = 42;
+		Run("press Escape", "frames 2", "click inGameMenu/buttons/save", "frames 5");
+		float played = SavedGame.Get().playedTime;
+		Run("click " + Rows + "1", "frames 5");
+		Assert.Equal(UIManager.MenuState.SaveMenu, Menu);
+		Assert.Equal(42, SaveLoadManager.Get().GetSaves()[1].hero.money);
+		Assert.Equal(0, SaveLoadManager.Get().GetSaves()[0].playedTime);
+		Assert.Equal("2 - Thieves' guild " + Utils.FormatSeconds(played), Row(1));
+		Run("hover " + Rows + "1");
+		Assert.Equal("Youpalala" + played, Find<Text>("saveMenu/infos").text);
+		SavedGame.Get().hero.money = 0;
+		Run("press Escape", "frames 2", "press Escape", "frames 2", "click inGameMenu/buttons/mainMenu", "frames 60");
+		Run("click mainMenu/buttons/load", "frames 5", "click " + Rows + "1", "frames 200");
+		Assert.Equal(GameManager.GameState.Game, State);
+		Assert.Equal(42, SavedGame.Get().hero.money);
+	}
+
+	[Fact]
+	public void RowsDoNothingWhileThePanelReadsTheSaves() {
+		NewGame();
+		Run("press Escape", "frames 2", "click inGameMenu/buttons/save", "click " + Rows + "0", "frames 5");
+		Assert.Equal(GameManager.GameState.Menu, State);
+		Run("press Escape", "frames 2", "press Escape", "frames 2", "click inGameMenu/buttons/load", "click " + Rows + "0", "frames 5");
+		Assert.Equal(GameManager.GameState.Menu, State);
 	}
 
 	[Fact]
