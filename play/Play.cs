@@ -163,11 +163,12 @@ public static class Play {
 		throw new ArgumentException("no object " + path);
 	}
 
-	// What a player sees: each active UI object outside faded-out or transparent groups, then the
-	// IMGUI calls of the last frame.
+	// What a player sees: the selected object, each active UI object outside faded-out or transparent
+	// groups, then the IMGUI calls of the last frame.
 	public static string ScreenText() {
 		StringBuilder sb = new StringBuilder();
-		sb.AppendLine("== frame " + Time.frameCount + " level " + Application.loadedLevelName + " state " + GameManager.GetGameState() + "/" + GameManager.GetInGameState());
+		GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+		sb.AppendLine("== frame " + Time.frameCount + " level " + Application.loadedLevelName + " state " + GameManager.GetGameState() + "/" + GameManager.GetInGameState() + (selected != null ? " selected " + PathOf(selected.transform) : ""));
 		foreach (GameObject root in EngineHost.roots.ToList()) {
 			Print(root.transform, sb);
 		}

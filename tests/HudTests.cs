@@ -190,7 +190,7 @@ public class HudTests : GameTest {
 		Assert.True(Find("bar/help2").activeSelf);
 		Run("mouse 5 5", "frames 1");
 		Assert.Equal("FadeOut", Anim("canvas/helpBar"));
-		Run("click optionsMenu/buttons/back", "click mainMenu/buttons/play", "frames 240", "press E", "frames 1");
+		Run("click optionsMenu/buttons/back", "frames 1", "click mainMenu/buttons/play", "frames 240", "press E", "frames 1");
 		Assert.Equal("FadeIn", Anim("canvas/helpBar"));
 		Assert.Equal(C + "E " + E + "Back", Txt("bar/help3/text"));
 		Run("press Backspace", "frames 1");
@@ -268,6 +268,18 @@ public class HudTests : GameTest {
 	}
 
 	[Fact]
+	public void EveryQuestBannerShowsWhileTheUnreadHintIsUp() {
+		NewGame();
+		H.MissionComplete("theStolenMagnetite");
+		H.EnableMission("theEgg");
+		H.EnableMission("theBoDojo");
+		Run("frames 400");
+		Assert.Equal("FadeIn", Anim("hud/unread"));
+		Run("frames 200");
+		Assert.Equal("<color=\"#9360CA\">New mission</color>\nThe staff dojo", Txt("hud/questBanner/text"));
+	}
+
+	[Fact]
 	public void DialogPanelShowsAnswersWithPricesAndSendsTheChosenOne() {
 		NewGame();
 		H.money = 30;
@@ -334,8 +346,11 @@ public class HudTests : GameTest {
 		Assert.True(Sel.transform.IsChildOf(Find("canvas/optionsMenu").transform));
 		Run("axis Left Stick X 0.5", "frames 1", "axis Left Stick X 0");
 		Assert.True(UI.useJoystick && !UI.useKeyboard);
+		// Back: the hidden menu's buttons are no longer interactable, so the pick moves to the shown one.
+		Run("press Backspace", "frames 2");
+		Assert.True(Sel.transform.IsChildOf(Find("canvas/mainMenu").transform));
 
-		Run("mouse 3 3", "click optionsMenu/buttons/back", "click mainMenu/buttons/play", "frames 240");
+		Run("mouse 3 3", "click mainMenu/buttons/play", "frames 240");
 		Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 		Run("press E", "mouse 3 3", "frames 1");
 		Assert.Equal(CursorLockMode.None, Cursor.lockState);

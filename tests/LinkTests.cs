@@ -47,7 +47,8 @@ public class LinkTests : GameTest {
 		g.hero.items[(int)ItemName.Apple].ammo = 3;
 		g.hero.EnableMission("theEgg");
 		g.hero.MissionComplete("theStolenMagnetite");
-		Run("press Tab", "frames 2");
+		// A mouse user: no default selection reads a mission before the click.
+		Run("press Tab", "mouse 5 5", "frames 2");
 		Assert.Equal(IGS.LinkMenu, GameManager.GetInGameState());
 		Assert.True(g.story.ContainsKey("linkUsed"));
 		Assert.True(On(M + "life/heart3") && !On(M + "life/heart4"));
@@ -102,7 +103,7 @@ public class LinkTests : GameTest {
 		foreach (string k in new[] { "link", "apple", "bow", "bo", "magneticGauntlet" }.Concat(Enumerable.Range(0, 12).Select(i => "key" + i))) {
 			g.inventory[k] = k == "apple" ? 3 : 1;
 		}
-		Run("press Tab", "frames 1", "click " + M + "buttons/inventory", "frames 1");
+		Run("press Tab", "mouse 5 5", "frames 1", "click " + M + "buttons/inventory", "frames 1");
 		Assert.Equal(17, Row("inventory", 0).parent.childCount);
 		Assert.Equal("link", Row("inventory", 0).Find("avatar").GetComponent<Image>().sprite.name);
 		Assert.Equal("", RowText("inventory", 0, "label"));
@@ -131,7 +132,7 @@ public class LinkTests : GameTest {
 		Assert.True(scroll.verticalNormalizedPosition < 1f && row[0].y >= 0);
 		Run("select " + Rows("inventory") + "itemRow#0", "frames 30");
 		Assert.Equal(1f, scroll.verticalNormalizedPosition);
-		Run("press Backspace", "frames 1");
+		Run("press Backspace", "mouse 5 5", "frames 1");
 
 		var pages = new[] {
 			("animals", g.animals, "turtle", "Turtle", "AnimalDesc"),
@@ -154,7 +155,7 @@ public class LinkTests : GameTest {
 			Assert.Equal(Line("no" + char.ToUpper(page[0]) + page.Substring(1)), Txt(L + page + "/nothing/text"));
 			Assert.Equal("FadeIn", Anim(L + page + "/nothing"));
 			Assert.Equal("FadeOut", Anim(L + page + "/Scroll View"));
-			Run("press Backspace", "frames 1");
+			Run("press mouse1", "frames 1");
 		}
 	}
 

@@ -71,7 +71,7 @@ public class MasterTests : GameTest, IDisposable {
 		Run("press H");
 		Assert.Contains("Label [0,0,1900.8,1060.8] " + info + "\\nJeu en cours de développement LowerRight", GUI.drawn);
 		// In play the cursor is locked.
-		Run("click optionsMenu/buttons/back", "click mainMenu/buttons/play", "frames 200");
+		Run("click optionsMenu/buttons/back", "frames 1", "click mainMenu/buttons/play", "frames 200");
 		Assert.Contains(GUI.drawn, d => d.Contains(info));
 		Assert.DoesNotContain(GUI.drawn, d => d.Contains("cursor"));
 	}
@@ -81,7 +81,7 @@ public class MasterTests : GameTest, IDisposable {
 		Boot();
 		Run("click mainMenu/buttons/options", "slider musicSlider 0.25", "slider soundSlider 0.75", "frames 1");
 		Assert.Equal(new[] { 0.25f, 0.75f, 0f }, new[] { Mixer("Music"), Mixer("Sound"), Mixer("Master") });
-		Run("click optionsMenu/buttons/back", "click mainMenu/buttons/play", "frames 60");
+		Run("click optionsMenu/buttons/back", "frames 1", "click mainMenu/buttons/play", "frames 60");
 		float a = UIManager.Get().GetFadeAlpha();
 		Run("frames 1");
 		Assert.InRange(a, 0.1f, 0.9f);

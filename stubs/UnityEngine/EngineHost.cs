@@ -59,11 +59,12 @@ namespace UnityEngine {
 				if (Ready(c)) Step(c);
 				if (c.done) routines.Remove(c);
 			}
-			Each("LateUpdate");
+			// As Unity, animators write their values between the coroutines and LateUpdate.
 			foreach (GameObject g in Objects())
 				if (!g.destroyed && g.activeInHierarchy)
 					foreach (Component c in g.comps.ToArray())
 						if (c is Animator a && a.enabled) a.Advance(Time.deltaTime);
+			Each("LateUpdate");
 			GUI.ClearRecord();
 			Each("OnGUI");
 			Object[] d = doomed.ToArray();

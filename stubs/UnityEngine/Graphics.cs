@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine (not Unity's code): Camera, textures (blank PNG writer), sprites and other assets.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
@@ -133,10 +136,12 @@ namespace UnityEngine {
 		public bool IsName(string n) { return n == state; }
 	}
 
-	// Plays named states without clips: normalizedTime grows by deltaTime * speed.
+	// Plays named states: normalizedTime grows by deltaTime * speed, and each frame the state's clip in
+	// the controller (set by the prefab) writes its values.
 	public class Animator : Behaviour {
 		public float speed = 1;
 		public string state { get; set; } = "";
+		public RuntimeAnimatorController runtimeAnimatorController;
 		float time;
 
 		public void CrossFade(string s, float transition) { Play(s); }
@@ -148,8 +153,36 @@ namespace UnityEngine {
 			state = s;
 			time = normalizedTime;
 		}
-		internal void Advance(float dt) { time += dt * speed; }
+		internal void Advance(float dt) {
+			time += dt * speed;
+			if (runtimeAnimatorController != null && runtimeAnimatorController.clips.TryGetValue(state, out AnimatedValue[] values))
+				foreach (AnimatedValue v in values) v.Write(gameObject);
+		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { state = state, normalizedTime = time }; }
+	}
+
+	// A controller asset (Resources/<path>.controller, JSON): per state, the values its clip writes to the
+	// components of the animator's object, e.g. {"Hidden": [{"type": "CanvasGroup", "property": "alpha", "value": 0}]}.
+	// Clips are constant; as Unity's curves, values are floats and a bool member takes value != 0.
+	public class RuntimeAnimatorController : Object {
+		internal Dictionary<string, AnimatedValue[]> clips;
+
+		internal static RuntimeAnimatorController Load(string file) {
+			JsonSerializerOptions o = new JsonSerializerOptions { IncludeFields = true };
+			return new RuntimeAnimatorController { name = Path.GetFileNameWithoutExtension(file), clips = JsonSerializer.Deserialize<Dictionary<string, AnimatedValue[]>>(File.ReadAllText(file), o) };
+		}
+	}
+
+	internal class AnimatedValue {
+		public string type, property;
+		public float value;
+
+		// As Unity, a value whose component or member is missing writes nothing.
+		internal void Write(GameObject g) {
+			Component c = g.comps.Find(k => k.GetType().Name == type);
+			FieldInfo f = c?.GetType().GetField(property);
+			if (f != null) f.SetValue(c, f.FieldType == typeof(bool) ? value != 0 : (object)value);
+		}
 	}
 
 	// Loads local files only (file:// urls, relative to the current directory); done at once, a yield waits one frame.

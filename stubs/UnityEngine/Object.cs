@@ -132,9 +132,10 @@ namespace UnityEngine {
 			foreach (Component c in comps) if (c is T r) return r;
 			return default;
 		}
+		// As Unity, the object itself is searched whatever its state; inactive children only with includeInactive.
 		public T GetComponentInChildren<T>(bool includeInactive = false) {
 			T[] a = GetComponentsInChildren<T>(includeInactive);
-			return a.Length > 0 ? a[0] : default;
+			return a.Length > 0 ? a[0] : GetComponent<T>();
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			List<T> l = new List<T>();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity's code): Resources, read from EngineHost.resourcesPath (.prefab, .png, .txt).
+// Stand-in for the Unity engine (not Unity's code): Resources, read from EngineHost.resourcesPath (.prefab, .png, .controller, .txt).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,8 @@ namespace UnityEngine {
 				if (t.IsInstanceOfType(tex)) return tex;
 				if (t == typeof(Sprite)) return Cached(b + ".png#sprite", () => Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(.5f, .5f)));
 			}
+			if (File.Exists(b + ".controller") && t.IsAssignableFrom(typeof(RuntimeAnimatorController)))
+				return Cached(b + ".controller", () => RuntimeAnimatorController.Load(b + ".controller"));
 			if (File.Exists(b + ".txt") && t.IsAssignableFrom(typeof(TextAsset)))
 				return Cached(b + ".txt", () => new TextAsset(File.ReadAllText(b + ".txt")) { name = Path.GetFileName(b) });
 			return null;

@@ -11,12 +11,15 @@ namespace UnityEngine.UI {
 		public float colorMultiplier, fadeDuration;
 	}
 
-	// Only the control's own flag counts: the CanvasGroups above it are not consulted (the menus'
-	// fade clips that would set them are not rebuilt).
+	// As Unity: interactable when its own flag is on and no enabled CanvasGroup on it or above it is off.
 	public class Selectable : MonoBehaviour {
 		public bool interactable = true;
 		public ColorBlock colors;
-		public bool IsInteractable() => interactable;
+		public bool IsInteractable() {
+			for (Transform t = transform; t != null; t = t.parent)
+				if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && !g.interactable) return false;
+			return interactable;
+		}
 	}
 
 	public class Button : Selectable, IPointerClickHandler, ISubmitHandler {
