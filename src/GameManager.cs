@@ -66,12 +66,17 @@ public class GameManager : Manager<GameManager> {
 			timeSincePlay += Time.deltaTime;
 		}
 
+		Rewired.Player input = MasterManager.input;
+		// As UICancel, Item Menu closes the weapon menu, but not on the frame that opened it.
+		if (gameState == GameState.Game && inGameState == InGameState.WeaponMenu && frameSinceInGameStateStart > 0 && input.GetButtonDown("Item Menu")) {
+			SetInGameState(InGameState.Normal);
+			return;
+		}
 		// The Link, weapon and flute menus open from normal play only.
 		if (gameState != GameState.Game || inGameState != InGameState.Normal) {
 			fire2DownInPlay = false;
 			return;
 		}
-		Rewired.Player input = MasterManager.input;
 		if (input.GetButtonDown("Inventory") && SavedGame.Get().inventory.ContainsKey("link")) {
 			SavedGame.Get().story["linkUsed"] = string.Empty;
 			SetInGameState(InGameState.LinkMenu);

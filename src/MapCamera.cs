@@ -35,13 +35,21 @@ public class MapCamera : MonoBehaviour {
 		}
 	}
 
+	private void CenterOnWorld() {
+		mapCamera.transform.position = new Vector3(0f, mapCamera.transform.position.y, 0f);
+	}
+
 	void Update() {
 		Camera cam = GetCamera();
 		if (GameManager.GetGameState() != GameManager.GameState.Game
 		    || GameManager.GetInGameState() != GameManager.InGameState.LinkMenu
 		    || UIManager.Get().linkState != UIManager.LinkState.Map) {
-			// Closed: the map opens over the player.
-			CenterOnPlayer();
+			// Closed: the local view opens over the player, the world view centred.
+			if (localView) {
+				CenterOnPlayer();
+			} else {
+				CenterOnWorld();
+			}
 			return;
 		}
 		float size = cam.orthographicSize;
@@ -57,7 +65,7 @@ public class MapCamera : MonoBehaviour {
 		bool wasLocal = localView;
 		localView = cam.orthographicSize < 500f;
 		if (wasLocal && !localView) {
-			cam.transform.position = new Vector3(0f, cam.transform.position.y, 0f);
+			CenterOnWorld();
 		}
 	}
 

@@ -1738,6 +1738,7 @@ public class UIManager : MonoBehaviour
 		if( useKeyboard || useJoystick ) {
 			SetHelp( "UISubmit", "", "helpMenuSelect", helpBarAnimator.transform.Find( "bar/help/image" ).GetComponent<Image>(), helpBarAnimator.transform.Find( "bar/help/text" ).GetComponent<Text>() );
 			SetHelp( "UICancel", "", "helpMenuBack", helpBarAnimator.transform.Find( "bar/help2/image" ).GetComponent<Image>(), helpBarAnimator.transform.Find( "bar/help2/text" ).GetComponent<Text>() );
+			helpBarAnimator.transform.Find( "bar/help2" ).gameObject.SetActive( true );
 			helpBarAnimator.transform.Find( "bar/help3" ).gameObject.SetActive( true );
 			SetHelp( "Item Menu", "", "helpMenuBack", helpBarAnimator.transform.Find( "bar/help3/image" ).GetComponent<Image>(), helpBarAnimator.transform.Find( "bar/help3/text" ).GetComponent<Text>() );
 			helpBarAnimator.transform.Find( "bar/help4" ).gameObject.SetActive( false );

@@ -117,6 +117,12 @@ public class HudTests : GameTest {
 		Run("press pad:Y", "axis Left Stick X 0.7", "axis Left Stick Y 0.7", "frames 1", "press pad:A", "frames 1");
 		Assert.Equal(ItemName.Arrow, G.controls.secondary);
 		Assert.Equal(GameManager.InGameState.Normal, In);
+		// Item Menu opens it and, from the next frame, closes it as UICancel does.
+		Run("press E", "frames 1");
+		Assert.Equal(GameManager.InGameState.WeaponMenu, In);
+		Run("press E", "frames 1");
+		Assert.Equal(GameManager.InGameState.Normal, In);
+		Assert.Equal(ItemName.Arrow, G.controls.secondary);
 	}
 
 	[Fact]
@@ -190,9 +196,12 @@ public class HudTests : GameTest {
 		Assert.True(Find("bar/help2").activeSelf);
 		Run("mouse 5 5", "frames 1");
 		Assert.Equal("FadeOut", Anim("canvas/helpBar"));
-		Run("click optionsMenu/buttons/back", "frames 1", "click mainMenu/buttons/play", "frames 240", "press E", "frames 1");
+		// The main menu hides the Back line for keyboard users; the weapon menu shows it again.
+		Run("click optionsMenu/buttons/back", "press W", "click mainMenu/buttons/play", "frames 240", "press E", "frames 1");
 		Assert.Equal("FadeIn", Anim("canvas/helpBar"));
 		Assert.Equal(C + "E " + E + "Back", Txt("bar/help3/text"));
+		Assert.True(Find("bar/help2").activeSelf);
+		Assert.Equal(C + "Backspace " + E + "Back", Txt("bar/help2/text"));
 		Run("press Backspace", "frames 1");
 
 		UI.SetLeftHelp("tutoBo");

@@ -242,6 +242,10 @@ public class LinkTests : GameTest {
 		Assert.Equal("World map", Txt(Map + "title/text"));
 		Assert.Equal("missingAvatar missingAvatar View Avatar", Markers());
 		Assert.Equal("Desert|Green island", Marker(0) + "|" + Marker(1));
+		// Closed and opened again, the world view is still centred on the world square.
+		Run("press Backspace", "frames 1", "press Backspace", "frames 5", "press Tab", "frames 1", "click " + M + "buttons/map", "frames 1");
+		Vector3 c = UIManager.Get().GetComponent<MapCamera>().GetCamera().transform.position;
+		Assert.Equal((0f, 0f), (c.x, c.z));
 		// The player and its view cone are shown wrapped into the world square.
 		Vector3 v = UIManager.Get().GetComponent<MapCamera>().GetCamera().WorldToViewportPoint(new Vector3(-800, 0, 700));
 		float a = (float)UnityEngine.Screen.height / UnityEngine.Screen.width;
