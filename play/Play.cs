@@ -18,10 +18,8 @@ public static class Play {
 				Debug.isDebugBuild = true;
 			} else if (args[i] == "--data" && i + 1 < args.Length) {
 				Application.persistentDataPath = Path.GetFullPath(args[++i]);
-			} else if (args[i] == "--resources" && i + 1 < args.Length) {
-				EngineHost.resourcesPath = Path.GetFullPath(args[++i]);
 			} else {
-				Console.Error.WriteLine("usage: play [--dev] [--data DIR] [--resources DIR] < commands");
+				Console.Error.WriteLine("usage: play [--dev] [--data DIR] < commands");
 				return 2;
 			}
 		}

@@ -25,9 +25,9 @@ public class HudManagerTests : GameTest {
 		Debug.isDebugBuild = true;
 		Boot();
 		Assert.Null(GameObject.FindGameObjectWithTag("HUDManager"));
-		// A later flower of an earlier name overwrites its price; a non-flower collectible is left out.
+		// A later flower of an earlier name overwrites its price; an asset with no collectible is left out.
 		((GameObject)Resources.Load("Prefabs/Nature/Flowers/whiteLilypad")).GetComponent<CollectibleItem>().nameItem = "tulip";
-		((GameObject)Resources.Load("Prefabs/Nature/Flowers/viola")).GetComponent<CollectibleItem>().type = CollectibleItem.CollectibleType.Money;
+		Object.DestroyImmediate(((GameObject)Resources.Load("Prefabs/Nature/Flowers/viola")).GetComponent<CollectibleItem>());
 		SavedGame.Get().hero.money = 1000;
 		SaveLoadManager.Get().CreateAndSaveNewSlot(false);
 		Run("click mainMenu/buttons/load", "frames 10", "click Content/slot0", "frames 200", "press H");

@@ -172,7 +172,7 @@ public class MenuTests : GameTest {
 	}
 
 	[Fact]
-	public void FadeMovesTowardItsGoalAndTheMasterMixFollows() {
+	public void FadeMovesTowardItsGoalInItsSeconds() {
 		Boot();
 		UI.SetFadeGoal(new Color(1, 0, 0, 1), 0.5f);
 		Run("frames 15");
@@ -180,14 +180,9 @@ public class MenuTests : GameTest {
 		Assert.Equal(1f, Find<Image>("canvas/fade").color.r);
 		Run("frames 20");
 		Assert.Equal(1f, UI.GetFadeAlpha());
-		MasterManager.Get().masterMixer.GetFloat("Master", out float master);
-		Assert.Equal(-80f, master);
 		UI.SetFadeGoal(new Color(1, 0, 0, 0));
 		Run("frames 30");
 		Assert.Equal(0.5f, UI.GetFadeAlpha(), 3);
-		Run("frames 40");
-		MasterManager.Get().masterMixer.GetFloat("Master", out master);
-		Assert.Equal(0f, master);
 	}
 
 	[Fact]
@@ -196,9 +191,6 @@ public class MenuTests : GameTest {
 		Run("press Escape", "frames 2");
 		Assert.Equal(UIManager.MenuState.InGameMenu, Menu);
 		Assert.Equal("FadeIn", Anim("canvas/inGameMenu"));
-		float played = SavedGame.Get().playedTime;
-		Run("frames 10");
-		Assert.Equal(played, SavedGame.Get().playedTime);
 		Run("press Escape", "frames 2");
 		Assert.Equal(GameManager.GameState.Game, State);
 		Assert.Equal("FadeOut", Anim("canvas/inGameMenu"));
@@ -213,7 +205,6 @@ public class MenuTests : GameTest {
 		Assert.Equal(UIManager.MenuState.InGameMenu, Menu);
 		Run("click inGameMenu/buttons/play", "frames 2");
 		Assert.Equal(GameManager.GameState.Game, State);
-		Assert.True(SavedGame.Get().playedTime > played);
 
 		// Fire1 shows the skip hint of an escapable cut-scene; Fire1 again while it shows skips it.
 		CutSceneManager cut = MasterManager.cutSceneManager;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace Rewired {
-	public enum ControllerType { Keyboard, Mouse, Joystick, Custom = 20 }
+	public enum ControllerType { Keyboard, Mouse, Joystick }
 
 	public class Controller {
 		public readonly ControllerType type;
@@ -34,17 +34,14 @@ namespace Rewired {
 
 		public class PlayerHelper {
 			readonly Dictionary<int, Player> all = new Dictionary<int, Player>();
-			public Player GetPlayer(int id) { return all.TryGetValue(id, out Player p) ? p : all[id] = new Player(id); }
+			public Player GetPlayer(int id) { return all.TryGetValue(id, out Player p) ? p : all[id] = new Player(); }
 		}
 	}
 
 	public class Player {
 		static readonly ControllerType[] types = { ControllerType.Keyboard, ControllerType.Mouse, ControllerType.Joystick };
 		static readonly HashSet<string> unknown = new HashSet<string>();
-		public readonly int id;
 		public readonly ControllerHelper controllers = new ControllerHelper();
-
-		internal Player(int id) { this.id = id; }
 
 		public bool GetButton(string action) { return Value(action, false) > 0.5f; }
 		public bool GetButtonDown(string action) { return Value(action, false) > 0.5f && Value(action, true) <= 0.5f; }

@@ -6,7 +6,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace UnityEngine {
-	public enum ThreadPriority { Low, BelowNormal, Normal, High }
+	public enum ThreadPriority { Low, Normal }
 
 	public static class Application {
 		static readonly List<string> levels = new List<string>();
@@ -76,7 +76,6 @@ namespace UnityEngine {
 
 	public static class QualitySettings {
 		internal static int level = 3;
-		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int i, bool applyExpensiveChanges = true) {
 			level = Math.Clamp(i, 0, 5);
@@ -84,7 +83,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor {
 		public static bool visible { get; set; } = true;
@@ -104,7 +103,6 @@ namespace UnityEngine {
 		public class Data {
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
 			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
-			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		internal static Data data;
 		static readonly JsonSerializerOptions opts = new JsonSerializerOptions { NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals };
@@ -118,12 +116,10 @@ namespace UnityEngine {
 		}
 		public static int GetInt(string k, int d = 0) { return D.ints.TryGetValue(k, out int v) ? v : d; }
 		public static float GetFloat(string k, float d = 0) { return D.floats.TryGetValue(k, out float v) ? v : d; }
-		public static string GetString(string k, string d = "") { return D.strings.TryGetValue(k, out string v) ? v : d; }
-		public static bool HasKey(string k) { return D.ints.ContainsKey(k) || D.floats.ContainsKey(k) || D.strings.ContainsKey(k); }
-		public static void DeleteKey(string k) { D.ints.Remove(k); D.floats.Remove(k); D.strings.Remove(k); }
+		public static bool HasKey(string k) { return D.ints.ContainsKey(k) || D.floats.ContainsKey(k); }
+		public static void DeleteKey(string k) { D.ints.Remove(k); D.floats.Remove(k); }
 		public static void SetInt(string k, int v) { DeleteKey(k); D.ints[k] = v; }
 		public static void SetFloat(string k, float v) { DeleteKey(k); D.floats[k] = v; }
-		public static void SetString(string k, string v) { DeleteKey(k); D.strings[k] = v; }
 		public static void Save() {
 			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(D, opts));

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public static class EngineHost {
-		public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		internal static readonly string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static bool quit;
 		internal static readonly List<GameObject> all = new List<GameObject>(), rootList = new List<GameObject>();
 		static readonly List<Object> doomed = new List<Object>();

@@ -49,7 +49,6 @@ namespace UnityEngine.Events {
 	public class UnityEvent : UnityEventBase {
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction a) { calls.Add(a); }
-		public void RemoveListener(UnityAction a) { calls.Remove(a); }
 		public void Invoke() {
 			InvokePersistent(new object[0]);
 			foreach (UnityAction a in calls.ToArray()) a();
@@ -59,7 +58,6 @@ namespace UnityEngine.Events {
 	public class UnityEvent<T0> : UnityEventBase {
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> a) { calls.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { calls.Remove(a); }
 		public void Invoke(T0 v) {
 			InvokePersistent(new object[] { v });
 			foreach (UnityAction<T0> a in calls.ToArray()) a(v);

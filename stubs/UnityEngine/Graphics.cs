@@ -9,7 +9,7 @@ using System.Text.Json;
 namespace UnityEngine {
 	public class Camera : Behaviour {
 		public bool orthographic;
-		public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = .3f;
+		public float orthographicSize = 5, fieldOfView = 60;
 		public RenderTexture targetTexture;
 		public Color backgroundColor = new Color(.19f, .3f, .47f, 0);
 
@@ -133,7 +133,6 @@ namespace UnityEngine {
 	public struct AnimatorStateInfo {
 		internal string state;
 		public float normalizedTime;
-		public bool IsName(string n) { return n == state; }
 	}
 
 	// Plays named states: normalizedTime grows by deltaTime * speed, and each frame the state's clip in
@@ -189,7 +188,6 @@ namespace UnityEngine {
 	public class WWW : YieldInstruction {
 		readonly string path;
 		public WWW(string url) { path = url.StartsWith("file://") ? url.Substring(7) : url; }
-		public bool isDone { get { return true; } }
 		public Texture2D texture { get { return Texture2D.FromFile(path); } }
 	}
 }

@@ -135,7 +135,6 @@ namespace UnityEngine {
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static float Round(float f) { return MathF.Round(f); }
 		public static int RoundToInt(float f) { return (int)MathF.Round(f); }
 		public static float MoveTowards(float cur, float target, float maxDelta) {
 			return Math.Abs(target - cur) <= maxDelta ? target : cur + Math.Sign(target - cur) * maxDelta;

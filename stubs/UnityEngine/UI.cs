@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): uGUI graphics and containers (Text, Image, RawImage, ScrollRect, LayoutGroup, CanvasGroup, Canvas).
 namespace UnityEngine {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter, MiddleRight, LowerRight }
 
 	public class CanvasGroup : Behaviour {
 		public float alpha = 1;
