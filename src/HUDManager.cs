@@ -207,6 +207,9 @@ public class HUDManager : MonoBehaviour {
 		if(GameManager.GetInGameState() == GameManager.InGameState.LinkMenu && SavedGame.Get().menu.linkCurrentMenu == MenuSaveData.Menu.Map) {
 			sound = false;
 		}
+		if(sound) {
+			Utils.Instantiate(clickSound);
+		}
 		// Previous-frame axis values for the edge test. They are only stored when the menu state
 		// gets past the early return.
 		vertical = MasterManager.input.GetAxisRaw("Vertical");

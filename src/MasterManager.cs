@@ -509,7 +509,7 @@ public class MasterManager : MonoBehaviour {
 			highestDeltaTime = 0;
 		}
 
-		if (Input.GetKeyDown(KeyCode.F8)) {
+		if (Input.GetKeyDown(KeyCode.F8) && (Debug.isDebugBuild || allowCheats || Application.isEditor)) {
 			SavedGame.Get ().inventory.Remove ("leverArm");
 			SavedGame.Get ().inventory.Remove ("robotKey");
 			SavedGame.Get ().inventory.Remove ("robotKey2");

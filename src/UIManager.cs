@@ -2428,7 +2428,7 @@ public class UIManager : MonoBehaviour
 		// GetWorldCorners gives bottom-left first, then top-left. The scroll moves by 0.1 of its
 		// range per call while the row is outside the viewport, reaching it over several frames.
 		if( selectedElement >= 0 ) {
-			if( useJoystick || useMouse ) {
+			if( useJoystick || useKeyboard ) {
 				Vector3[] corners = new Vector3[4];
 				Vector3[] screenCorners = new Vector3[4];
 				lg.transform.GetChild( selectedElement ).GetComponent<RectTransform>().GetWorldCorners( corners );

@@ -13,7 +13,7 @@ public class HudManagerTests : GameTest {
 		return GUI.drawn.Count(d => d.EndsWith(end));
 	}
 
-	// padId is the pad navigation's only output; nothing draws it.
+	// padId is the pad navigation's output besides its click sound; nothing draws it.
 	static int PadId() {
 		return (int)typeof(HUDManager).GetField("padId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HUDManager.Get());
 	}

@@ -228,8 +228,9 @@ public class MasterTests : GameTest, IDisposable {
 		BlackWater pool = Level();
 		JsonSerializerOptions json = new() { IncludeFields = true, IgnoreReadOnlyProperties = true };
 		Game.playedTime = 0;
+		Game.inventory["leverArm"] = 2;
 		string before = JsonSerializer.Serialize(Game, json);
-		string keys = "F4 F5 F6 I H F M O B N C Home End P KeypadPlus KeypadEnter KeypadMultiply KeypadPeriod";
+		string keys = "F4 F5 F6 F8 I H F M O B N C Home End P KeypadPlus KeypadEnter KeypadMultiply KeypadPeriod";
 		string log = Logged(keys.Split(' ').Concat(Enumerable.Range(0, 10).Select(i => "Keypad" + i)).Select(k => "press " + k).ToArray());
 		Game.playedTime = 0;
 		Assert.Equal(before, JsonSerializer.Serialize(Game, json));
