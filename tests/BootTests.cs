@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// M1: the boot, in-process and through the start program.
+// The boot, in-process and through the start program.
 public class BootTests : GameTest {
 	[Fact]
 	public void BootEndsOnTheMainMenuWithDefaultPrefs() {

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// H1-H5: the older IMGUI HUD (HUDManager), its flute wheel and pad navigation.
+// The older IMGUI HUD (HUDManager), its flute wheel and pad navigation.
 public class HudManagerTests : GameTest {
 	static string Gui() {
 		return string.Join("\n", GUI.drawn);

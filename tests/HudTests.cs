@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// U6-U10, U13-U15: UIManager's HUD, weapon menu, help, banners, dialog, avatars, texts, devices.
+// UIManager's HUD, weapon menu, help, banners, dialog, avatars, texts, devices.
 public class HudTests : GameTest {
 	const string C = "<color=\"#ff8000\">", E = "</color>";
 

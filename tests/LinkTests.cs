@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using IGS = GameManager.InGameState;
 
-// U11 the Link device's pages, U12 its map, A1 AvatarMapRequirements as a loading zone.
+// The Link device's pages, its map, and AvatarMapRequirements as a loading zone.
 public class LinkTests : GameTest {
 	const string L = "linkMenu/", M = L + "main/", Map = L + "map/";
 

@@ -9,7 +9,7 @@ using Xunit;
 using static MasterManager;
 using Object = UnityEngine.Object;
 
-// M2-M6, M8, M9: MasterManager's frame work, keys, cheats, time and pauses; I1: IaEvents.
+// MasterManager's frame work, keys, cheats, time and pauses, and IaEvents.
 public class MasterTests : GameTest, IDisposable {
 	static readonly FieldInfo masterTimeScale = typeof(MasterManager).GetField("masterTimeScale", BindingFlags.NonPublic | BindingFlags.Static);
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// U1-U5, M7, M10: the menus, options, new game, save slots, fade, menu keys and level links.
+// The menus, options, new game, save slots, fade, menu keys and level links.
 public class MenuTests : GameTest {
 	const string Rows = "Scroll View/Viewport/Content/slot";
 
