@@ -133,13 +133,13 @@ public class HUDManager : MonoBehaviour {
 	/// </summary>
 	void                     DrawItem(ItemName item, Vector3 icon, Rect text) {
 		if(item == ItemName.Bo)					{DrawTextureCenter(icon.x, icon.y, icon.z,	boIcon);									}
-		if(item == ItemName.Arrow)				{DrawTextureCenter(icon.x, icon.y, icon.z,	arrowIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[2].ammo);		}
+		if(item == ItemName.Arrow)				{DrawTextureCenter(icon.x, icon.y, icon.z,	arrowIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[(int)ItemName.Arrow].ammo);		}
 		if(item == ItemName.Stones)				{DrawTextureCenter(icon.x, icon.y, icon.z,	stoneIcon);									}
 		if(item == ItemName.Grapple)			{DrawTextureCenter(icon.x, icon.y, icon.z,	grapleIcon);								}
-        if(item == ItemName.Bomb)				{DrawTextureCenter(icon.x, icon.y, icon.z,	bombIcon); GUI.Label(text, ""+SavedGame.Get().hero.items[5].ammo);			}
-        if(item == ItemName.RegenFruit)			{DrawTextureCenter(icon.x, icon.y, icon.z,	regenFruitIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[6].ammo);	}
+        if(item == ItemName.Bomb)				{DrawTextureCenter(icon.x, icon.y, icon.z,	bombIcon); GUI.Label(text, ""+SavedGame.Get().hero.items[(int)ItemName.Bomb].ammo);			}
+        if(item == ItemName.RegenFruit)			{DrawTextureCenter(icon.x, icon.y, icon.z,	regenFruitIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[(int)ItemName.RegenFruit].ammo);	}
 		if(item == ItemName.Flute)				{DrawTextureCenter(icon.x, icon.y, icon.z,	fluteIcon);									}
-        if(item == ItemName.MagneticArrow)		{DrawTextureCenter(icon.x, icon.y, icon.z,	magneticIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[8].ammo);		}
+        if(item == ItemName.MagneticArrow)		{DrawTextureCenter(icon.x, icon.y, icon.z,	magneticIcon); GUI.Label( text, ""+SavedGame.Get().hero.items[(int)ItemName.MagneticArrow].ammo);		}
     }
 
 	void                     Update() {

@@ -394,13 +394,13 @@ public class MasterManager : MonoBehaviour {
 				SavedGame.Get().hero.EnableItem(ItemName.MagneticGauntlet);
 				SavedGame.Get().hero.EnableItem(ItemName.Fins);
 
-				SavedGame.Get().hero.items[2].ammo+=10;
-				SavedGame.Get().hero.items[8].ammo+=100;
-				SavedGame.Get().hero.items[5].ammo+=50;
-				SavedGame.Get().hero.items[4].range*=2;
-				Debug.Log("Graple Range "+SavedGame.Get().hero.items[4].range);
-				SavedGame.Get().hero.items[6].ammo+=30;
-				SavedGame.Get().hero.items[10].ammo+=10;
+				SavedGame.Get().hero.items[(int)ItemName.Arrow].ammo+=10;
+				SavedGame.Get().hero.items[(int)ItemName.MagneticArrow].ammo+=100;
+				SavedGame.Get().hero.items[(int)ItemName.Bomb].ammo+=50;
+				SavedGame.Get().hero.items[(int)ItemName.Grapple].range*=2;
+				Debug.Log("Graple Range "+SavedGame.Get().hero.items[(int)ItemName.Grapple].range);
+				SavedGame.Get().hero.items[(int)ItemName.RegenFruit].ammo+=30;
+				SavedGame.Get().hero.items[(int)ItemName.Apple].ammo+=10;
 
 				SavedGame.Get().controls.primary = ItemName.Bo;
 
@@ -581,7 +581,7 @@ public class MasterManager : MonoBehaviour {
 				SavedGame.Get().inventory["musicGrow"] = 1;
 				SavedGame.Get().inventory["musicDayNight"] = 1;
 				SavedGame.Get().inventory["musicSleep"] = 1;
-				SavedGame.Get ().hero.items [8].ammo += 100;
+				SavedGame.Get ().hero.items [(int)ItemName.MagneticArrow].ammo += 100;
 			}
 			if (Input.GetKeyDown (KeyCode.O)) {
 				// The scale moves in steps of 0.1 within 0.1 to 3.0. It is applied to the engine
@@ -636,7 +636,7 @@ public class MasterManager : MonoBehaviour {
 
 				// The first press enables the gauntlet item. Later presses double the climb force
 				// instead.
-				if(!SavedGame.Get().hero.items[12].enabled) {
+				if(!SavedGame.Get().hero.items[(int)ItemName.MagneticGauntlet].enabled) {
 					SavedGame.Get().hero.EnableItem(ItemName.MagneticGauntlet);
 				}else{
 					SavedGame.Get().hero.climbForceMax*=2;
@@ -653,7 +653,7 @@ public class MasterManager : MonoBehaviour {
 			if (Input.GetKeyDown(KeyCode.Keypad2)) {
 				NotificationManager.Get().AddNotif("RegenFruit enabled");
 				SavedGame.Get().hero.EnableItem(ItemName.RegenFruit);
-				SavedGame.Get().hero.items[6].ammo +=30;
+				SavedGame.Get().hero.items[(int)ItemName.RegenFruit].ammo +=30;
 			}
 			
 			
@@ -677,36 +677,36 @@ public class MasterManager : MonoBehaviour {
 			if (Input.GetKeyDown(KeyCode.Keypad6)) {
 				NotificationManager.Get().AddNotif("Arrow enabled");
 				SavedGame.Get().hero.EnableItem(ItemName.Arrow);
-				SavedGame.Get().hero.items[2].ammo+=10;
+				SavedGame.Get().hero.items[(int)ItemName.Arrow].ammo+=10;
 			}
 			
 			if (Input.GetKeyDown(KeyCode.Keypad7)) {
 				NotificationManager.Get().AddNotif("MagneticArrow enabled");
 				SavedGame.Get().hero.EnableItem(ItemName.MagneticArrow);
-				SavedGame.Get().hero.items[8].ammo+=100;
+				SavedGame.Get().hero.items[(int)ItemName.MagneticArrow].ammo+=100;
 			}
 			
 			
 			if (Input.GetKeyDown(KeyCode.Keypad8)) {
 				NotificationManager.Get().AddNotif("Bomb enabled");
 				SavedGame.Get().hero.EnableItem(ItemName.Bomb);
-				SavedGame.Get().hero.items[5].ammo+=10;
+				SavedGame.Get().hero.items[(int)ItemName.Bomb].ammo+=10;
 			}
 			
 			if (Input.GetKeyDown(KeyCode.Keypad9)) {
 				// The first press enables the grapple. Later presses double its range.
-				if(!SavedGame.Get().hero.items[4].enabled) {
+				if(!SavedGame.Get().hero.items[(int)ItemName.Grapple].enabled) {
 					SavedGame.Get().hero.EnableItem(ItemName.Grapple);
 				}else{
-					SavedGame.Get().hero.items[4].range*=2;
+					SavedGame.Get().hero.items[(int)ItemName.Grapple].range*=2;
 				}
-				NotificationManager.Get().AddNotif("Graple Range "+SavedGame.Get().hero.items[4].range);
+				NotificationManager.Get().AddNotif("Graple Range "+SavedGame.Get().hero.items[(int)ItemName.Grapple].range);
 			}
 			
 			if (Input.GetKeyDown(KeyCode.KeypadPlus)) {
 				NotificationManager.Get().AddNotif("Apple enabled");
 				SavedGame.Get().hero.EnableItem(ItemName.Apple);
-				SavedGame.Get().hero.items[10].ammo+=10;
+				SavedGame.Get().hero.items[(int)ItemName.Apple].ammo+=10;
 			}
 			
 			if (Input.GetKeyDown(KeyCode.KeypadEnter)) {
