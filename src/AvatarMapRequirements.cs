@@ -1,11 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Adds no members of its own: a LoadingZone with only an empty constructor.
+/// Adds no members of its own: a LoadingZone under another name.
 /// </summary>
 public class AvatarMapRequirements : LoadingZone
 {
-	public AvatarMapRequirements()
-	{
-	}
 }

@@ -725,7 +725,7 @@ public class UIManager : MonoBehaviour
 			// The selected item's numeric value indexes both the hold times and hero.items, so
 			// both must hold an entry for every ItemName in use.
 			float[] times = MasterManager.playerControl.GetTimeSinceDown();
-			int pot = (int)MasterManager.playerControl.selectedItem;
+			int itemIndex = (int)MasterManager.playerControl.selectedItem;
 	
 			// Icones
 			Transform anims = target.transform.Find( "targetAnim" );
@@ -757,12 +757,12 @@ public class UIManager : MonoBehaviour
 			}
 
 			// Munitions
-			int muni = SavedGame.Get().hero.items[pot].ammo;
+			int muni = SavedGame.Get().hero.items[itemIndex].ammo;
 			// Ammo -1 shows no number.
 			target.GetComponentInChildren<Text>().text = ( muni == -1 ) ? "" : "" + muni;
 
 			// Radiu
-			float r = Mathf.Clamp( times[pot] / SavedGame.Get().hero.items[pot].charge, 0f, 1f );
+			float r = Mathf.Clamp( times[itemIndex] / SavedGame.Get().hero.items[itemIndex].charge, 0f, 1f );
 			float scale = 1f + ( 1f - r ) * 2f;
 			target.transform.localScale = scale * Vector3.one;
 
@@ -788,10 +788,10 @@ public class UIManager : MonoBehaviour
 			// Distance 0 or below stays red, inside the item's range turns white, at or beyond
 			// range orange.
 			float distance = MasterManager.playerControl.weaponDistance;
-			if( distance > 0 && distance < SavedGame.Get().hero.items[pot].range ) {
+			if( distance > 0 && distance < SavedGame.Get().hero.items[itemIndex].range ) {
 				c = new Color( 1f, 1f, 1f );
 			}
-			if( distance >= SavedGame.Get().hero.items[pot].range ) {
+			if( distance >= SavedGame.Get().hero.items[itemIndex].range ) {
 				c = new Color( 1f, 0.5f, 0f );
 			}
 			nextAnim.GetComponent<Image>().color = c;
@@ -2697,7 +2697,7 @@ public class UIManager : MonoBehaviour
 		// none.
 		bool enabledMap = SavedGame.Get().story.ContainsKey( level + "Map" );
 		bool levelNeedsMap = Utils.CurrentLevelNeedsMap();
-		int poant = 0;
+		int poiCount = 0;
 		Transform nomap = linkMapAnimator.transform.Find( "nothing" );
 		// All markers and floor buttons are hidden, then re-shown as used this frame.
 		for( int i = 0; i < mapPOIs.Count; i++ ) {
@@ -2716,8 +2716,8 @@ public class UIManager : MonoBehaviour
 				if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 					continue;
 				}
-				SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapNPCOutline", "", npcColor, npcSize );
-				poant++;
+				SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapNPCOutline", "", npcColor, npcSize );
+				poiCount++;
 			}
 			objs = GameObject.FindGameObjectsWithTag( "MapPoint" );
 			foreach( GameObject obj in objs ) {
@@ -2727,8 +2727,8 @@ public class UIManager : MonoBehaviour
 				string mapName = obj.GetComponent <MapPoint>().mapName;
 				// Pins appear only for map points whose map was obtained.
 				if( SavedGame.Get().story.ContainsKey ( mapName + "Map" ) ) {
-					SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapPinOutline", MasterManager.Get().globalLocalization.GetLine( obj.GetComponent <MapPoint>().nameKey ) );
-					poant++;
+					SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapPinOutline", MasterManager.Get().globalLocalization.GetLine( obj.GetComponent <MapPoint>().nameKey ) );
+					poiCount++;
 				}
 			}
 			objs = GameObject.FindGameObjectsWithTag( "LevelLoader" );
@@ -2736,8 +2736,8 @@ public class UIManager : MonoBehaviour
 				if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 					continue;
 				}
-				SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapEntrance", MasterManager.Get().globalLocalization.GetLine( "loadLevelTo" ) + " " + MasterManager.Get().globalLocalization.GetLine( obj.GetComponent <LevelLoader>().levelName ) );
-				poant++;
+				SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapEntrance", MasterManager.Get().globalLocalization.GetLine( "loadLevelTo" ) + " " + MasterManager.Get().globalLocalization.GetLine( obj.GetComponent <LevelLoader>().levelName ) );
+				poiCount++;
 			}
 			// Each detector item in the inventory unlocks its markers.
 			if( SavedGame.Get().inventory.ContainsKey( "animalDetector" ) ) {
@@ -2746,8 +2746,8 @@ public class UIManager : MonoBehaviour
 					if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 						continue;
 					}
-					SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapAnimalOutline", animalColor );
-					poant++;
+					SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapAnimalOutline", animalColor );
+					poiCount++;
 				}
 			}
 			if( SavedGame.Get().inventory.ContainsKey( "flowerDetector" ) ) {
@@ -2756,8 +2756,8 @@ public class UIManager : MonoBehaviour
 					if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 						continue;
 					}
-					SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapFlowerOutline", flowerColor );
-					poant++;
+					SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapFlowerOutline", flowerColor );
+					poiCount++;
 				}
 			}
 			if( SavedGame.Get().inventory.ContainsKey( "paintingDetector" ) ) {
@@ -2766,8 +2766,8 @@ public class UIManager : MonoBehaviour
 					if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 						continue;
 					}
-					SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapPaintingOutline", paintingColor );
-					poant++;
+					SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapPaintingOutline", paintingColor );
+					poiCount++;
 				}
 			}
 
@@ -2776,8 +2776,8 @@ public class UIManager : MonoBehaviour
 				if( !Utils.IsInLevel( obj, level ) || !map.IsInCurrentFloor( obj.transform.position ) ) {
 					continue;
 				}
-				SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMapActionOutline", actionColor );
-				poant++;
+				SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMapActionOutline", actionColor );
+				poiCount++;
 			}
 
 			// Check if multiple floors
@@ -2825,8 +2825,8 @@ public class UIManager : MonoBehaviour
 				foreach( GameObject obj in objs ) {
 					string templevel = obj.GetComponent<LoadingZone>().levelName;
 					if( SavedGame.Get().story.ContainsKey ( templevel + "Visited" ) || SavedGame.Get().story.ContainsKey ( templevel + "Map" ) ) {
-						SetPOIPos( obj.transform.position, GetPOI ( poant ), "hudMap_" + templevel + "Outline", MasterManager.Get().globalLocalization.GetLine( templevel ), Color.white, levelSize );
-						poant++;
+						SetPOIPos( obj.transform.position, GetPOI ( poiCount ), "hudMap_" + templevel + "Outline", MasterManager.Get().globalLocalization.GetLine( templevel ), Color.white, levelSize );
+						poiCount++;
 					}
 				}
 			}
@@ -2851,10 +2851,10 @@ public class UIManager : MonoBehaviour
 			}
 			// View cone first, rotated with the camera yaw after SetPOIPos resets it, then the
 			// avatar marker on top.
-			SetPOIPos( pos, GetPOI ( poant ), "hudMapView", "", avatarColor, 150f );
-			GetPOI( poant ).GetComponent<RectTransform>().rotation = Quaternion.Euler( 0f, 0f, -MasterManager.mainCamera.transform.rotation.eulerAngles.y );
-			poant++;
-			SetPOIPos( pos, GetPOI ( poant ), "hudMapAvatarOutline", "", avatarColor, avatarSize );
+			SetPOIPos( pos, GetPOI ( poiCount ), "hudMapView", "", avatarColor, 150f );
+			GetPOI( poiCount ).GetComponent<RectTransform>().rotation = Quaternion.Euler( 0f, 0f, -MasterManager.mainCamera.transform.rotation.eulerAngles.y );
+			poiCount++;
+			SetPOIPos( pos, GetPOI ( poiCount ), "hudMapAvatarOutline", "", avatarColor, avatarSize );
 
 			// Zoom
 			float zoomfactor = 1000f / base.GetComponent<MapCamera>().GetCamera().GetComponent<Camera>().orthographicSize;
@@ -2995,12 +2995,11 @@ public class UIManager : MonoBehaviour
 		ReadSaves();
 	}
 
-	private void SaveNew( int i )
+	private void LoadSaveSlot( int i )
 	{
 		// Closes menus, then asks SaveLoadManager to load slot i.
 		CloseAllMenus();
-		SaveLoadManager svm = SaveLoadManager.Get();
-		svm.LoadSlot( i );
+		SaveLoadManager.Get().LoadSlot( i );
 	}
 
 	private void CreateSaveSlotsUI()
@@ -3032,7 +3031,6 @@ public class UIManager : MonoBehaviour
 			s.name = "slot" + i;
 			RectTransform m = s.GetComponent <RectTransform>();
 			s.transform.SetParent( saveContainer.transform );
-			Image im = s.GetComponent<Image>();
 			Button b = s.GetComponent<Button>();
 			b.colors = buttonColorBlock;
 			m.anchorMin = new Vector2( 0f, 0f );
@@ -3052,7 +3050,7 @@ public class UIManager : MonoBehaviour
 					SaveEmptyCheck( j );
 					return;
 				}
-				SaveNew( j );
+				LoadSaveSlot( j );
 			} );
 			// Hover or pad selection previews the slot.
 			TriggerEventJoypad te = s.AddComponent <TriggerEventJoypad>();
